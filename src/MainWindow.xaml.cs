@@ -401,6 +401,7 @@ namespace WpfApplication1
 
         private void TextBlock_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            System.Diagnostics.Process.Start(ConfigurationManager.AppSettings["mapCoverageUrl"]);
         }
 
         #region Symbian
