@@ -311,6 +311,7 @@ namespace WpfApplication1
                 if (e.Error.InnerException != null)
                     error += "\n" + e.Error.InnerException.Message;
                 MessageBox.Show(error, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                DownloadOneFile();
             }
         }
 
