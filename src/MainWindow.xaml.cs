@@ -361,13 +361,13 @@ namespace WpfApplication1
             {
 
                 savePath = dwin.SelectedPath;
-                if (savePath.Contains("\\Aura\\Maps"))
+                if (savePath.EndsWith("\\Aura\\Maps"))
                 {
-                    savePath = savePath.Replace("\\Aura\\Maps", "");
+                    savePath = savePath.Remove(savePath.LastIndexOf("\\Aura\\Maps"));
                 }
-                if (savePath.Contains("\\Aura"))
+                if (savePath.EndsWith("\\Aura"))
                 {
-                    savePath = savePath.Replace("\\Aura", "");
+                    savePath = savePath.Remove(savePath.LastIndexOf("\\Aura"));
                 }
                 if (savePath[savePath.Length - 1] != '\\')
                 {
@@ -512,9 +512,9 @@ namespace WpfApplication1
             {
 
                 savePath = dwin.SelectedPath;
-                if (savePath.Contains("\\Cyradex"))
+                if (savePath.EndsWith("\\Cyradex"))
                 {
-                    savePath = savePath.Replace("\\Cyradex", "");
+                    savePath = savePath.Remove(savePath.LastIndexOf("\\Cyradex"));
                 }
                 if (savePath[savePath.Length - 1] != '\\')
                 {
