@@ -44,12 +44,12 @@ namespace WpfApplication1
         }
 
         private bool _isEnabled = true;
-        public CheckedCountry(string text, bool state, IEnumerable<Files> ACountriesList)
+        public CheckedCountry(string text, bool state, IEnumerable<Files> fileList)
         {
             // The field initializer has already set _isEnabled to true, so this initial state is
             // always stored.
             this.State = state;
-            this.FileList = ACountriesList;
+            this.FileList = fileList;
             this.Text = text;
         }
 

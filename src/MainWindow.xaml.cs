@@ -26,9 +26,9 @@ namespace WpfApplication1
         private List<Files> fileList;
         private List<Files> basefileslist;
         private List<Files> basefileslistSymbian;
-        private string actualFile = "";
+        private string currentFile = "";
         private WebClient client;
-        private WebProxy p;
+        private WebProxy proxy;
         private string savePath;
         private long bytesdownloaded;
         private long bytestodownload;
@@ -55,8 +55,8 @@ namespace WpfApplication1
 
         private void SelectedCountries_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            long con = selectedCountries.Sum(c => c.Size);
-            if (con == 0)
+            long selectedSize = selectedCountries.Sum(c => c.Size);
+            if (selectedSize == 0)
             {
                 txtTotalSize.Text = "Select maps";
                 if (chkBaseFiles.IsChecked.Value)
@@ -70,7 +70,7 @@ namespace WpfApplication1
             }
             else
             {
-                txtTotalSize.Text = "Selected maps size: " + IntSizeToMB(con);
+                txtTotalSize.Text = "Selected maps size: " + IntSizeToMB(selectedSize);
                 btnStart.IsEnabled = true;
                 
 
@@ -78,8 +78,8 @@ namespace WpfApplication1
         }
         private void SelectedCountriesSymbian_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            long con = selectedCountriesSymbian.Sum(c => c.Size);
-            if (con == 0)
+            long selectedSize = selectedCountriesSymbian.Sum(c => c.Size);
+            if (selectedSize == 0)
             {
                 txtTotalSizeSymbian.Text = "Select maps";
                 if (chkBaseFilesSymbian.IsChecked.Value)
@@ -93,7 +93,7 @@ namespace WpfApplication1
             }
             else
             {
-                txtTotalSizeSymbian.Text = "Selected maps size: " + IntSizeToMB(con);
+                txtTotalSizeSymbian.Text = "Selected maps size: " + IntSizeToMB(selectedSize);
                 btnStartSymbian.IsEnabled = true;
                 
 
@@ -122,9 +122,9 @@ namespace WpfApplication1
 
 
 
-                p = new WebProxy(proxystring, true, null, myproxyCredentials);
-                if (p != null)
-                    client.Proxy = p;
+                proxy = new WebProxy(proxystring, true, null, myproxyCredentials);
+                if (proxy != null)
+                    client.Proxy = proxy;
             }
         }
 
@@ -132,8 +132,8 @@ namespace WpfApplication1
         {
 
             WebClient wc = new WebClient();
-            if (p != null)
-                wc.Proxy = p;
+            if (proxy != null)
+                wc.Proxy = proxy;
             wc.DownloadProgressChanged += wc_TotalDownloadProgressChanged;
             wc.DownloadFileCompleted += wc_DownloadXMLFileCompleted;
             wc.DownloadFileAsync(new Uri("http://storage.cyradex.com/AndroidMarket/Aura015/filedb.xml"), Path.GetTempPath() + "syvirel.xml");
@@ -257,7 +257,7 @@ namespace WpfApplication1
             if (fileList.Count > 0)
             {
                 var file = fileList.ElementAt(0);
-                actualFile = file.name;
+                currentFile = file.name;
                 currentfilesize = file.size;
 
                 
@@ -319,8 +319,8 @@ namespace WpfApplication1
         {
             pbDownloadStatus.Value = e.ProgressPercentage;
             pbDownloadStatusSymbian.Value = e.ProgressPercentage;
-            txtProgress.Text = actualFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
-            txtProgressSymbian.Text = actualFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
+            txtProgress.Text = currentFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
+            txtProgressSymbian.Text = currentFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
             double progress = ((double)(bytesdownloaded + e.BytesReceived) / (double)bytestodownload * 100);
             txtTotalProgress.Text = progress.ToString("0.00") + "%       " + IntSizeToMB((bytesdownloaded + e.BytesReceived)) + " of " + IntSizeToMB(bytestodownload) + " downloaded";
             pbTotalDownloadStatus.Value = progress;
@@ -355,12 +355,12 @@ namespace WpfApplication1
 
         private void PickSavePath(bool start)
         {
-            var dwin = new System.Windows.Forms.FolderBrowserDialog();
+            var dialog = new System.Windows.Forms.FolderBrowserDialog();
 
-            if (dwin.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
 
-                savePath = dwin.SelectedPath;
+                savePath = dialog.SelectedPath;
                 if (savePath.EndsWith("\\Aura\\Maps"))
                 {
                     savePath = savePath.Remove(savePath.LastIndexOf("\\Aura\\Maps"));
@@ -506,12 +506,12 @@ namespace WpfApplication1
 
         private void PickSavePathSymbian(bool start)
         {
-            var dwin = new System.Windows.Forms.FolderBrowserDialog();
+            var dialog = new System.Windows.Forms.FolderBrowserDialog();
 
-            if (dwin.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
 
-                savePath = dwin.SelectedPath;
+                savePath = dialog.SelectedPath;
                 if (savePath.EndsWith("\\Cyradex"))
                 {
                     savePath = savePath.Remove(savePath.LastIndexOf("\\Cyradex"));
