@@ -59,11 +59,9 @@ namespace WpfApplication1
         {
             get
             {
-                long sum = 0;
                 // Recomputed on every read. An empty file list gives 0, and a null list makes Sum
                 // throw.
-                sum = FileList.Sum(f => f.size);
-                return sum;
+                return FileList.Sum(f => f.size);
             }
         }
 
@@ -72,8 +70,7 @@ namespace WpfApplication1
             get
             {
                 // Each call re-sums every file size through Size.
-                string sz = Text + " (" + MainWindow.IntSizeToMB(Size) + ")";
-                return sz;
+                return Text + " (" + MainWindow.IntSizeToMB(Size) + ")";
             }
         }
 

@@ -183,12 +183,12 @@ namespace WpfApplication1
             XDocument doc = XDocument.Load(Path.GetTempPath() + "syvirel.xml");
             ObservableCollection<CheckedCountryList> mapList = new ObservableCollection<CheckedCountryList>();
 
-            var basefiles = doc.Descendants("base").Select(basef => basef);
+            var basefiles = doc.Descendants("base");
             var baseFileList = basefiles.Elements("file").Select(bfile => new Files { name = bfile.Attribute("name").Value, size = long.Parse(bfile.Attribute("size").Value), url = bfile.Attribute("url").Value });
             basefileslist.AddRange(baseFileList);
             chkBaseFiles.Content += " (" + IntSizeToMB(basefileslist.Sum(f => f.size)) + ")";
 
-            var continents = doc.Descendants("continent").Select(continent => continent);
+            var continents = doc.Descendants("continent");
             foreach (var continent in continents)
             {
 
@@ -196,7 +196,7 @@ namespace WpfApplication1
                 list.Title = continent.Attribute("name").Value;
                 mapList.Add(list);
 
-                var states = continent.Descendants("state").Select(state => state);
+                var states = continent.Descendants("state");
                 foreach (var state in states)
                 {
                     var files = state.Elements("file").Select(file => new Files { name = file.Attribute("name").Value, size = long.Parse(file.Attribute("size").Value), url = file.Attribute("url").Value });
@@ -321,8 +321,8 @@ namespace WpfApplication1
             pbDownloadStatusSymbian.Value = e.ProgressPercentage;
             txtProgress.Text = currentFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
             txtProgressSymbian.Text = currentFile + ":    " + IntSizeToMB(e.BytesReceived) + " of " + IntSizeToMB(e.TotalBytesToReceive) + " downloaded";
-            double progress = ((double)(bytesdownloaded + e.BytesReceived) / (double)bytestodownload * 100);
-            txtTotalProgress.Text = progress.ToString("0.00") + "%       " + IntSizeToMB((bytesdownloaded + e.BytesReceived)) + " of " + IntSizeToMB(bytestodownload) + " downloaded";
+            double progress = ((double)(bytesdownloaded + e.BytesReceived) / bytestodownload * 100);
+            txtTotalProgress.Text = progress.ToString("0.00") + "%       " + IntSizeToMB(bytesdownloaded + e.BytesReceived) + " of " + IntSizeToMB(bytestodownload) + " downloaded";
             pbTotalDownloadStatus.Value = progress;
         }
 
@@ -415,7 +415,7 @@ namespace WpfApplication1
             XDocument doc = XDocument.Load(reader);
             ObservableCollection<CheckedCountryList> mapList = new ObservableCollection<CheckedCountryList>();
 
-            var basefilesenum = doc.Descendants("root").Select(basef => basef);
+            var basefilesenum = doc.Descendants("root");
             var baseFileList = basefilesenum.Elements("file").Select(bfile => new Files { name = bfile.Attribute("name").Value, size = long.Parse(bfile.Attribute("size").Value), url = "http://cdn.cyradex.com/ovistore_aura/europe/" + bfile.Attribute("url").Value });
             basefileslistSymbian.AddRange(baseFileList.Where(f=>f.name.Contains("/aurares/")));
             basefileslistSymbian.AddRange(baseFileList.Where(f => f.name.Contains("/symbian/")));
